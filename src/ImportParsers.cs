@@ -14,7 +14,7 @@ internal static class ImportParsers
     /// DateTime.TryParse then rejects impossible dates such as 31.02.
     /// </summary>
     private static readonly Regex rgxDate = new(@"([012]?[0-9]|3[01])\.(0?[1-9]|1[012])\.(\d){2,4}", RegexOptions.Compiled);
-    private static readonly Regex rgxIsoDate = new(@"\d{2,4}-(0?[1-9]|1[012])-([012]?[0-9]|3[01])", RegexOptions.Compiled);
+    private static readonly Regex rgxIsoDate = new(@"\d{2,4}-(0?[1-9]|1[012])-(3[01]|[012]?[0-9])", RegexOptions.Compiled);
     private static readonly Regex rgxTime = new(@"([01]?[0-9]|2[0-3]):([0-5]?[0-9])", RegexOptions.Compiled);
 
     /// <summary>
