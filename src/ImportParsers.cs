@@ -108,9 +108,10 @@ internal static class ImportParsers
             string start = ExtractTime(parts[2]), end = ExtractTime(parts[3]);
             if (start.Length == 0 || end.Length == 0)
                 continue;
-            // Rewrites a duration like "1 Std 30Min" to "1:30" so the time pattern can read it; a
-            // value with no hours part gives no match and falls back to 00:00.
-            string pause = ExtractTime(parts[7].Replace(" Std ", ":").Replace("Min", ""));
+            // Rewrites a duration like "1 Std 30Min" to "1:30" so the time pattern can read it;
+            // minutes alone, like "45Min", are read as "0 Std 45Min".
+            string pause = parts[7].Contains("Min") && !parts[7].Contains("Std") ? "0 Std " + parts[7] : parts[7];
+            pause = ExtractTime(pause.Replace(" Std ", ":").Replace("Min", ""));
             rows.Add([ExtractDate(parts[1]), start, end, PauseOrZero(pause), "1"]);
         }
         return rows;

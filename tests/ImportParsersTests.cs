@@ -18,8 +18,10 @@ public class ImportParsersTests
     [Fact]
     public void FlexLog_ReadsWeekdayRows() =>
         AssertRows(Import(ImportFormat.FlexLog,
-            "Tag;Datum;Kommen;Gehen;Soll;Ist;Saldo;Pause\nMontag;04.03.2024;08:00;16:30;8:00;8:00;0:00;1 Std 15Min\n"),
-            ["04.03.2024", "08:00", "16:30", "01:15", "1"]);
+            "Tag;Datum;Kommen;Gehen;Soll;Ist;Saldo;Pause\nMontag;04.03.2024;08:00;16:30;8:00;8:00;0:00;1 Std 15Min\n" +
+            "Dienstag;05.03.2024;08:00;16:30;8:00;8:00;0:00;45Min\n"),
+            ["04.03.2024", "08:00", "16:30", "01:15", "1"],
+            ["05.03.2024", "08:00", "16:30", "00:45", "1"]);
 
     [Fact]
     public void StempelUhr_ReadsColumnsNamedInHeader() =>
