@@ -123,7 +123,7 @@ internal static class ImportParsers
         List<object[]> rows = [];
         // The column indices stay -1 until a header is seen, so every line before the header is
         // ignored; a later header replaces them.
-        int c1 = -1, c2 = -1, c3 = -1;
+        int startColumn = -1, endColumn = -1, pauseColumn = -1;
         foreach (string line in lines)
         {
             if (string.IsNullOrWhiteSpace(line))
@@ -131,27 +131,27 @@ internal static class ImportParsers
             string[] cells = line.Split(';', StringSplitOptions.TrimEntries);
             if (line.Contains("Start Datum/Uhrzeit") && line.Contains("End Datum/Uhrzeit") && line.Contains("Pause"))
             {
-                c1 = Array.IndexOf(cells, "Start Datum/Uhrzeit");
-                c2 = Array.IndexOf(cells, "End Datum/Uhrzeit");
-                c3 = Array.IndexOf(cells, "Pause");
+                startColumn = Array.IndexOf(cells, "Start Datum/Uhrzeit");
+                endColumn = Array.IndexOf(cells, "End Datum/Uhrzeit");
+                pauseColumn = Array.IndexOf(cells, "Pause");
                 continue;
             }
-            if (c1 < 0 || c2 < 0 || c3 < 0)
+            if (startColumn < 0 || endColumn < 0 || pauseColumn < 0)
                 continue;
             // A row too short to reach the highest named column is skipped rather than read out of
             // range.
-            if (cells.Length <= Math.Max(c1, Math.Max(c2, c3)))
+            if (cells.Length <= Math.Max(startColumn, Math.Max(endColumn, pauseColumn)))
                 continue;
-            string[] w1 = cells[c1].Split(' ', StringSplitOptions.RemoveEmptyEntries);
-            string[] w2 = cells[c2].Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            string[] startWords = cells[startColumn].Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            string[] endWords = cells[endColumn].Split(' ', StringSplitOptions.RemoveEmptyEntries);
             // Start and end cells hold "date time"; the last word is taken as the time and the
             // first word of the start cell as the ISO date.
-            string start = w1.Length > 0 ? ExtractTime(w1[^1]) : "";
-            string end = w2.Length > 0 ? ExtractTime(w2[^1]) : "";
+            string start = startWords.Length > 0 ? ExtractTime(startWords[^1]) : "";
+            string end = endWords.Length > 0 ? ExtractTime(endWords[^1]) : "";
             if (start.Length == 0 || end.Length == 0)
                 continue;
-            string date = w1.Length > 0 ? ExtractIsoDate(w1[0]) : "";
-            rows.Add([date, start, end, PauseOrZero(ExtractTime(cells[c3])), "1"]);
+            string date = startWords.Length > 0 ? ExtractIsoDate(startWords[0]) : "";
+            rows.Add([date, start, end, PauseOrZero(ExtractTime(cells[pauseColumn])), "1"]);
         }
         return rows;
     }
